@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class BulletControl : MonoBehaviour
+{
+    private EnemyControl enemy;
+    private Rigidbody2D rb;
+    void Start()
+    {
+        enemy = GameObject.FindGameObjectWithTag("Enemy").GetComponent<EnemyControl>();
+        rb = GetComponent<Rigidbody2D>();
+
+        // Aims at the player's position at spawn time; the force is applied once, so the bullet
+        // does not track afterwards.
+        rb.AddForce(enemy.getWay()*500);
+    }
+}
