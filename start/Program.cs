@@ -61,8 +61,8 @@ public static class Program
         {
             var levels = GameObject.Find("Levels").transform;
             int level = (int)args[0];
-            if (level < 1 || level > levels.childCount || !levels.GetChild(level - 1).gameObject.activeSelf
-                || !levels.GetChild(level - 1).GetComponent<Button>().interactable)
+            var button = level < 1 || level > levels.childCount ? null : levels.GetChild(level - 1);
+            if (button == null || !button.gameObject.activeSelf || !button.GetComponent<Button>().interactable)
                 return;
         }
         method.Invoke(menu, args);

@@ -166,7 +166,9 @@ namespace UnityEngine
 
         internal static void send(GameObject target, string message, object arg)
         {
-            foreach (var b in target.components.OfType<MonoBehaviour>().Where(b => b.enabled && target.activeInHierarchy).ToList())
+            if (!target.activeInHierarchy)
+                return;
+            foreach (var b in target.components.OfType<MonoBehaviour>().Where(b => b.enabled).ToList())
                 send(b, message, arg);
         }
 
