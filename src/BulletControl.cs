@@ -2,11 +2,10 @@ using UnityEngine;
 
 public class BulletControl : MonoBehaviour
 {
-    private EnemyControl enemy;
+    public EnemyControl enemy;
     private Rigidbody2D rb;
     void Start()
     {
-        enemy = GameObject.FindGameObjectWithTag("Enemy").GetComponent<EnemyControl>();
         rb = GetComponent<Rigidbody2D>();
 
         // Aims at the player's position at spawn time; the force is applied once, so the bullet

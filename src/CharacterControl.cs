@@ -341,9 +341,8 @@ public class CharacterControl : MonoBehaviour
 
     void changeBoxPos(Collider2D box)
     {
-        // The vector (0, lastCoorY, 0) normalises to straight up when lastCoorY is positive, so
-        // the box rises at 10 units/s.
-        box.transform.position += new Vector3(0, lastCoorY, 0).normalized * Time.deltaTime * 10f;
+        // The box rises straight up at 10 units/s.
+        box.transform.position += Vector3.up * Time.deltaTime * 10f;
 
         if(box.transform.position.y >= lastCoorY){
             isBoxTrigger = false;

@@ -42,7 +42,7 @@ public class EnemyControl : MonoBehaviour
         seeChar();
 
         // ray.collider is null when the raycast hits nothing inside the layer mask.
-        if(ray.collider.tag == "Player"){
+        if(ray.collider != null && ray.collider.tag == "Player"){
             speed = 8;
             spriteRenderer.sprite = front;
             fire();
@@ -60,7 +60,7 @@ public class EnemyControl : MonoBehaviour
         // A new random threshold is drawn every step, so the fire interval varies roughly between
         // 0.2 and 1 s.
         if(fireRate > Random.Range(.2f,1f)){
-            Instantiate(bullet,transform.position, Quaternion.identity);
+            Instantiate(bullet,transform.position, Quaternion.identity).GetComponent<BulletControl>().enemy = this;
             fireRate = 0f;
         }
     }

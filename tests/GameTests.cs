@@ -309,6 +309,11 @@ public class GameTests
         }
         Assert.True(fired.Count >= 4);
         Assert.All(fired.Zip(fired.Skip(1), (a, b) => b - a), gap => Assert.InRange(gap, 10, 51));
+        // Out of the ray's range it sees nothing and keeps its patrol.
+        put(1100);
+        x = at("Enemy").x;
+        Program.Play("2");
+        Assert.NotEqual(x, at("Enemy").x);
     }
 
     [Fact]
@@ -331,6 +336,11 @@ public class GameTests
         Program.Play("1");
         Assert.Contains("Health: 97", screen);
         Assert.DoesNotContain(bullet, GameObject.all);
+        // A second enemy's bullets leave from it, level toward the player.
+        Object.Instantiate(GameObject.Find("Enemy"), new Vector3(0, 1, 0), Quaternion.identity);
+        put(14);
+        Program.Play("50");
+        Assert.True(GameObject.all.Any(g => g.name == "Bullet" && g.activeSelf && g.GetComponent<Rigidbody2D>().velocity.x > 9));
     }
 
     [Fact]
