@@ -3,8 +3,8 @@ using UnityEngine;
 public class EnemyControl : MonoBehaviour
 {
     GameObject[] wayNodes;
-    Vector3 betweenDistance;
-    int betweenDistanceCount = 0;
+    Vector3 direction;
+    int nodeIndex = 0;
     bool isOneTime = true;
     bool reverseMove = true;
     int speed = 5;
@@ -77,24 +77,24 @@ public class EnemyControl : MonoBehaviour
         if(isOneTime){
             // The direction is fixed once per leg; movement is straight until within 0.5 units of
             // the node, then the next node is picked.
-            betweenDistance = (wayNodes[betweenDistanceCount].transform.position - transform.position).normalized;
+            direction = (wayNodes[nodeIndex].transform.position - transform.position).normalized;
             isOneTime = false;
         }
 
-        float distance = Vector3.Distance(transform.position,wayNodes[betweenDistanceCount].transform.position);
-        transform.position += betweenDistance * Time.deltaTime * speed;
+        float distance = Vector3.Distance(transform.position,wayNodes[nodeIndex].transform.position);
+        transform.position += direction * Time.deltaTime * speed;
 
         if(distance < .5f){
             isOneTime = true;
             
             // Ping-pongs through the nodes: 0,1,2,1,0 for three nodes.
-            if(betweenDistanceCount == wayNodes.Length - 1) {reverseMove = false;}
-            else if(betweenDistanceCount == 0) {reverseMove = true;}
+            if(nodeIndex == wayNodes.Length - 1) {reverseMove = false;}
+            else if(nodeIndex == 0) {reverseMove = true;}
 
             if(reverseMove){
-                betweenDistanceCount++;
+                nodeIndex++;
             }else{
-                betweenDistanceCount--;
+                nodeIndex--;
             }
 
         }

@@ -9,8 +9,8 @@ public class SawControl : MonoBehaviour
     public int reverseRotateSpeed = 5;
 
     GameObject[] wayNodes;
-    Vector3 betweenDistance;
-    int betweenDistanceCount = 0;
+    Vector3 direction;
+    int nodeIndex = 0;
 
     void Start()
     {
@@ -38,24 +38,24 @@ public class SawControl : MonoBehaviour
 
    void sawMovement(){
         if(isOneTime){
-            betweenDistance = (wayNodes[betweenDistanceCount].transform.position - transform.position).normalized;
+            direction = (wayNodes[nodeIndex].transform.position - transform.position).normalized;
             isOneTime = false;
         }
 
-        float distance = Vector3.Distance(transform.position,wayNodes[betweenDistanceCount].transform.position);
-        transform.position += betweenDistance * Time.deltaTime * 10;
+        float distance = Vector3.Distance(transform.position,wayNodes[nodeIndex].transform.position);
+        transform.position += direction * Time.deltaTime * 10;
 
         // Ping-pongs between the end nodes, recomputing direction at each arrival.
         if(distance < .5f){
             isOneTime = true;
             
-            if(betweenDistanceCount == wayNodes.Length - 1) {reverseMove = false;}
-            else if(betweenDistanceCount == 0) {reverseMove = true;}
+            if(nodeIndex == wayNodes.Length - 1) {reverseMove = false;}
+            else if(nodeIndex == 0) {reverseMove = true;}
 
             if(reverseMove){
-                betweenDistanceCount++;
+                nodeIndex++;
             }else{
-                betweenDistanceCount--;
+                nodeIndex--;
             }
 
         }
