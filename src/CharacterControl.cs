@@ -29,7 +29,7 @@ public class CharacterControl : MonoBehaviour
     Rigidbody2D rb;
     Vector3 vec;
     Vector3 cameraLastPos;
-    Vector3 cameraFirstPos;
+    Vector3 cameraOffset;
     float horizontal;
 
     float idleAnimTime = 0f;
@@ -44,7 +44,7 @@ public class CharacterControl : MonoBehaviour
     public Image gameOverBG;
     float gameOverBGCounter = 0f;
 
-    int tokenDamage;
+    int takenDamage;
 
     RaycastHit2D ray;
     GameObject door;
@@ -82,7 +82,7 @@ public class CharacterControl : MonoBehaviour
         gameCamera = GameObject.FindGameObjectWithTag("MainCamera");
         // Offset kept as camera minus player, so cameraMovement can follow while preserving the
         // starting framing.
-        cameraFirstPos = gameCamera.transform.position - transform.position;
+        cameraOffset = gameCamera.transform.position - transform.position;
         
         txtHealth.text = "Health: " + health; 
         txtCoin.text = "Coin: " + coin;
@@ -117,7 +117,7 @@ public class CharacterControl : MonoBehaviour
     /// </summary>
     void FixedUpdate() {
         movement();
-        animationss();
+        animations();
 
         //* GameOver Part
         if(health<=0){
@@ -179,9 +179,9 @@ public class CharacterControl : MonoBehaviour
                 coin -= 3;
                 txtCoin.text = "Coin: " + coin;
 
-                // Refills to exactly 100: at health 40 tokenDamage is 60.
-                tokenDamage = 100 - health;
-                health += tokenDamage;
+                // Refills to exactly 100: at health 40 takenDamage is 60.
+                takenDamage = 100 - health;
+                health += takenDamage;
                 txtHealth.text = "Health: " + health;
 
                 // The collider is disabled first so the chest cannot be paid for twice during its
@@ -274,7 +274,7 @@ public class CharacterControl : MonoBehaviour
     {
         // Target is the player plus the fixed offset; lerping 8% per LateUpdate gives a smooth,
         // frame-rate-dependent lag.
-        cameraLastPos = cameraFirstPos + transform.position;
+        cameraLastPos = cameraOffset + transform.position;
         gameCamera.transform.position = Vector3.Lerp(gameCamera.transform.position,cameraLastPos,.08f);
     }
 
@@ -287,7 +287,7 @@ public class CharacterControl : MonoBehaviour
         rb.velocity = vec;
     }
 
-    void animationss(){
+    void animations(){
         //! IDLE
         if(isJump){
             // Grounded branch: idle frames advance only while there is no input; otherwise the run
