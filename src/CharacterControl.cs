@@ -27,7 +27,6 @@ public class CharacterControl : MonoBehaviour
     int idleAnimCounter = 0;
     int runAnimCounter = 0;
     Rigidbody2D rb;
-    Vector3 vec;
     Vector3 cameraLastPos;
     Vector3 cameraOffset;
     float horizontal;
@@ -283,8 +282,7 @@ public class CharacterControl : MonoBehaviour
 
         // Horizontal speed is set directly each step (10 units/s), while vertical velocity is kept
         // so jumps and gravity still apply.
-        vec = new Vector3(horizontal * 10,rb.velocity.y,0);
-        rb.velocity = vec;
+        rb.velocity = new Vector2(horizontal * 10,rb.velocity.y);
     }
 
     void animations(){

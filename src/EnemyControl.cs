@@ -100,7 +100,6 @@ public class EnemyControl : MonoBehaviour
         }
     }
     public Vector2 getWay(){
-        Vector2 way = (character.transform.position - transform.position).normalized;
-        return way;
+        return (character.transform.position - transform.position).normalized;
     }
 }
